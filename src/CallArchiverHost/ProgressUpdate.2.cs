@@ -1,0 +1,79 @@
+using System;
+using System.Collections.Specialized;
+using System.Windows.Forms;
+using System.Threading;
+
+namespace CallArchiverHost
+{
+	/// <summary>
+	/// Shows a ProgressScreen on its own thread while the caller's thread does the work.
+	/// </summary>
+	public class ProgressUpdate {
+		private Thread th;
+		public ProgressScreen pgs = new ProgressScreen();
+		public String  m_appname = "";
+		public String	m_shop = "";
+		public String  m_showprogress = "true";
+		public bool	   m_regkey_visible;
+		public long    m_regkey;
+		
+		public ProgressUpdate() {
+
+		}
+
+		/// <summary>
+		/// Any value other than "true" starts no thread. The wait-for-thread calls below then skip
+		/// their Join.
+		/// </summary>
+		public void init() {
+			if (m_showprogress == "true") {
+				th = new Thread(new ThreadStart(slave));
+				th.Start();
+			}
+		}
+
+		public void setupStuff() {
+			Control.CheckForIllegalCrossThreadCalls = false;
+			pgs.m_appname = m_appname;
+			pgs.m_regkey = m_regkey;
+			pgs.m_shop = m_shop;
+
+			// ShowDialog blocks this worker thread until the window closes. That is why shutdown
+			// and showDeviceNotConnected Join it afterwards.
+			if (!pgs.Visible) {
+				pgs.ShowDialog();
+			}
+		}
+
+		public void slave() {
+			setupStuff();
+		}
+		
+		public void updateStatus(String text) {
+			pgs.updateStatus(text);
+		}
+
+		public void showExceptionMode(StringCollection sc)
+		{
+			pgs.showExceptionMode(sc);
+		}
+
+		public DialogResult showDeviceNotConnected() {
+			pgs.showDeviceNotConnected();
+			if (th != null)
+				th.Join();
+			// Read after Join, so the value is the one set when the dialog closed.
+			DialogResult val = pgs.DialogResult;
+			return val;
+		}
+		
+		public void shutdown() {
+			if (pgs.Visible) {
+				pgs.CloseWindow();
+			}
+			if (th != null)
+				th.Join();
+		}
+		
+	}
+}
