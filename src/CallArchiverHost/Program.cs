@@ -472,7 +472,7 @@ namespace CallArchiverHost
                     bw.Write(DateTime.Parse(item.Value).Ticks);
                 }
 
-                bw.Write(long.Parse(config["key"]));
+                bw.Write(regkey);
                 int max = 0;
                 max = int.Parse(config["maxsms"]);
                 bw.Write(max);
@@ -603,7 +603,7 @@ namespace CallArchiverHost
 
             tempsmsstore.Save();
 
-            int release = Marshal.ReleaseComObject(tempsmsstore);
+            int release = Marshal.IsComObject(tempsmsstore) ? Marshal.ReleaseComObject(tempsmsstore) : 0;
             while (release > 0)
             {
                 release = Marshal.ReleaseComObject(tempsmsstore);
@@ -2058,7 +2058,7 @@ namespace CallArchiverHost
                 {
                     try
                     {
-                        string exepath = Process.GetCurrentProcess().MainModule.FileName;
+                        string exepath = Assembly.GetExecutingAssembly().Location;
                         string workingFolder = Path.GetDirectoryName(exepath);
                         Directory.SetCurrentDirectory(workingFolder);
 
@@ -2209,6 +2209,15 @@ namespace CallArchiverHost
                             return;
                         }
 
+                        if (sendsms)
+                        {
+                            SendSMS sms = new SendSMS();
+                            sms.m_config = config;
+                            sms.m_regkey = regkey;
+                            sms.ShowDialog();
+                            return;
+                        }
+
                         bool createdNew;
                         mutex = new System.Threading.Mutex(true, "archiver.example", out createdNew);
                         if (!createdNew)
@@ -2220,10 +2229,9 @@ namespace CallArchiverHost
                         setupGUID(false, config);
                         if (config.ContainsKey("installguid"))
                         {
-                            LogInfo(string.Format("guid <{0}> <{1}> <{2}>",
+                            LogInfo(string.Format("guid <{0}> <{1}>",
                                 config["installguid"],
-                                WindowsIdentity.GetCurrent().Owner.IsWellKnown(WellKnownSidType.BuiltinAdministratorsSid),
-                                WindowsIdentity.GetCurrent().Owner.IsWellKnown(WellKnownSidType.AccountAdministratorSid)));
+                                new WindowsPrincipal(WindowsIdentity.GetCurrent()).IsInRole(WindowsBuiltInRole.Administrator)));
                         }
 
                         if (!blackberry && !winmo)
@@ -2390,7 +2398,7 @@ namespace CallArchiverHost
 
                     if (smsstore != null)
                     {
-                        int release = Marshal.ReleaseComObject(smsstore);
+                        int release = Marshal.IsComObject(smsstore) ? Marshal.ReleaseComObject(smsstore) : 0;
                         while (release > 0)
                         {
                             release = Marshal.ReleaseComObject(smsstore);
@@ -2406,7 +2414,7 @@ namespace CallArchiverHost
                             LogInfo("Outlook session closed");
                         }
 
-                        int release = Marshal.ReleaseComObject(session);
+                        int release = Marshal.IsComObject(session) ? Marshal.ReleaseComObject(session) : 0;
                         while (release > 0)
                         {
                             release = Marshal.ReleaseComObject(session);

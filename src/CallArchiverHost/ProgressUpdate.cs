@@ -1,101 +1,81 @@
 using System;
-using System.Windows.Forms;
 using System.Collections.Specialized;
+using System.Windows.Forms;
+using System.Threading;
 
 namespace CallArchiverHost
 {
-    public class ProgressUpdate
-    {
-        public ProgressUpdate()
-        {
-        }
+	/// <summary>
+	/// Shows a ProgressScreen on its own thread while the caller's thread does the work.
+	/// </summary>
+	public class ProgressUpdate {
+		private Thread th;
+		public ProgressScreen pgs = new ProgressScreen();
+		public String  m_appname = "";
+		public String	m_shop = "";
+		public String  m_showprogress = "true";
+		public bool	   m_regkey_visible;
+		public long    m_regkey;
+		
+		public ProgressUpdate() {
 
-        private MessageForm m_messageform = null;
+		}
 
-        public string m_appname = "";
-        public string m_shop = "";
+		/// <summary>
+		/// Any value other than "true" starts no thread. The wait-for-thread calls below then skip
+		/// their Join.
+		/// </summary>
+		public void init() {
+			if (m_showprogress == "true") {
+				th = new Thread(new ThreadStart(slave));
+				th.Start();
+				// wait until the window thread owns the window, so that calls reach it and shutdown closes it
+				while (!pgs.InvokeRequired && th.IsAlive) Thread.Sleep(10);
+			}
+		}
 
-        public long m_regkey = 0;
+		public void setupStuff() {
+			Control.CheckForIllegalCrossThreadCalls = false;
+			pgs.m_appname = m_appname;
+			pgs.m_regkey = m_regkey;
+			pgs.m_shop = m_shop;
 
-        public string m_showprogress = "true";
+			// ShowDialog blocks this worker thread until the window closes. That is why shutdown
+			// and showDeviceNotConnected Join it afterwards.
+			if (!pgs.Visible) {
+				pgs.ShowDialog();
+			}
+		}
 
-        public void init()
-        {
-            if (m_showprogress == "false")
-            {
-                return;
-            }
+		public void slave() {
+			setupStuff();
+		}
+		
+		public void updateStatus(String text) {
+			pgs.updateStatus(text);
+		}
 
-            if (this.m_messageform == null)
-            {
-                this.m_messageform = new MessageForm();
-                m_messageform.m_appname = m_appname;
-                m_messageform.m_shop = m_shop;
-                m_messageform.m_regkey = m_regkey;
-                m_messageform.status = this;
-                m_messageform.mode = MessageMode.Status;
-                m_messageform.Show();
-            }
-        }
+		public void showExceptionMode(StringCollection sc)
+		{
+			pgs.showExceptionMode(sc);
+		}
 
-        public void updateStatus(string status)
-        {
-            if (m_showprogress == "false")
-            {
-                return;
-            }
-
-            if (m_messageform != null)
-            {
-                m_messageform.progresstext = status;
-            }
-        }
-
-        public DialogResult showDeviceNotConnected()
-        {
-            if (m_showprogress == "false")
-            {
-                return DialogResult.Cancel;
-            }
-
-            if (m_messageform != null)
-            {
-                m_messageform.mode = MessageMode.NoDevice;
-                return m_messageform.ShowDialog();
-            }
-            else
-            {
-                return DialogResult.Abort;
-            }
-        }
-
-        public void showExceptionMode(StringCollection log)
-        {
-            if (m_showprogress == "false")
-            {
-                return;
-            }
-
-            if (m_messageform != null)
-            {
-                m_messageform.log = log;
-                m_messageform.mode = MessageMode.Exception;
-                m_messageform.ShowDialog();
-            }
-        }
-
-        public void shutdown()
-        {
-            if (m_showprogress == "false")
-            {
-                return;
-            }
-
-            if (this.m_messageform != null)
-            {
-                this.m_messageform.ShouldClose = true;
-                this.m_messageform.Close();
-            }
-        }
-    }
+		public DialogResult showDeviceNotConnected() {
+			pgs.showDeviceNotConnected();
+			if (th != null)
+				th.Join();
+			// Read after Join, so the value is the one set when the dialog closed.
+			DialogResult val = pgs.DialogResult;
+			return val;
+		}
+		
+		public void shutdown() {
+			if (pgs.Visible) {
+				pgs.CloseWindow();
+			}
+			if (th != null)
+				th.Join();
+		}
+		
+	}
 }

@@ -12,21 +12,24 @@ namespace CallArchiverHost
             Registered500k = 2,
             Registered1M = 3,
             Registered15k = 4,
-            Expired = 5
+            Expired = 5,
+            // no key: IsRegistered gives the 30k trial level
+            TrialPeriod = Registered30k,
+            Registered = Registered15k
         };
 
         public static long TrialKey(string appname)
         {
             long key = 0;
-            RegistryKey regkey = Registry.CurrentUser.OpenSubKey(
+            RegistryKey regkey = Registry.CurrentUser.CreateSubKey(
                 System.Environment.ExpandEnvironmentVariables(
-                    Program.APPREGKEY), true);
+                    Program.APPREGKEY));
 
             object o = regkey.GetValue("expirydate");
 
             if (o == null)
             {
-                regkey.SetValue("expirydate", DateTime.Now.AddDays(30), RegistryValueKind.String);
+                regkey.SetValue("expirydate", DateTime.Now.AddDays(30).ToString(), RegistryValueKind.String);
                 key = 30000;
             }
             else
@@ -34,12 +37,50 @@ namespace CallArchiverHost
                 DateTime d = DateTime.Now.AddDays(2);
                 if (DateTime.Parse((string)o).CompareTo(d) > 0)
                 {
-                    regkey.SetValue("expirydate", DateTime.Now.AddDays(30), RegistryValueKind.String);
+                    regkey.SetValue("expirydate", DateTime.Now.AddDays(30).ToString(), RegistryValueKind.String);
                 }
                 key = 30000;
             }
 
             return key;
+        }
+
+        /// <summary>
+        /// Whole days until the expirydate that TrialKey keeps; 0 once it has passed.
+        /// </summary>
+        public static int DaysLeft(long regkey)
+        {
+            RegistryKey configsKey = Registry.CurrentUser.OpenSubKey(Program.APPREGKEY);
+            object o = configsKey == null ? null : configsKey.GetValue("expirydate");
+            if (o == null)
+            {
+                return 0;
+            }
+            return Math.Max(0, (DateTime.Parse((string)o).Date - DateTime.Today).Days);
+        }
+
+        public static bool testkey(string text)
+        {
+            long key;
+            if (!long.TryParse(text, out key))
+            {
+                return false;
+            }
+            KeyStatus status = IsRegistered(key);
+            return status != KeyStatus.NotRegistered && status != KeyStatus.Expired;
+        }
+
+        public static void RegisterKey(string appname, string text)
+        {
+            SaveRegKey(appname, long.Parse(text));
+        }
+
+        /// <summary>
+        /// Sending texts needs both editions.
+        /// </summary>
+        public static bool IsSendingSMSRegistered(long regkey)
+        {
+            return IsCallRegistered(regkey) > 0 && IsSMSRegistered(regkey) > 0;
         }
 
         public static void SaveRegKey(string appname, long regkey)

@@ -69,8 +69,8 @@ namespace CallArchiverHost
       }
       else if (Register.IsRegistered(m_regkey) == Register.KeyStatus.Registered)
       {
-        bool bCallRegistered = Register.IsCallRegistered(m_regkey);
-        bool bSMSRegistered = Register.IsSMSRegistered(m_regkey);
+        bool bCallRegistered = Register.IsCallRegistered(m_regkey) > 0;
+        bool bSMSRegistered = Register.IsSMSRegistered(m_regkey) > 0;
         if (bCallRegistered && bSMSRegistered)
           evaluation.Text = "";
         else if (bCallRegistered)
@@ -143,8 +143,8 @@ namespace CallArchiverHost
         // The key is stored first. The editions are then worked out from the same text, read as a
         // 64-bit number.
         Register.RegisterKey(m_appname, regkey.Text);
-        bool bCallRegistered = Register.IsCallRegistered(Int64.Parse(regkey.Text));
-        bool bSMSRegistered = Register.IsSMSRegistered(Int64.Parse(regkey.Text));
+        bool bCallRegistered = Register.IsCallRegistered(Int64.Parse(regkey.Text)) > 0;
+        bool bSMSRegistered = Register.IsSMSRegistered(Int64.Parse(regkey.Text)) > 0;
         Register.IsSendingSMSRegistered(Int64.Parse(regkey.Text));
         label_regkey.Text = "Thank you";
         if (bCallRegistered && bSMSRegistered)
