@@ -30,7 +30,7 @@ namespace CallArchiverHost
 				th = new Thread(new ThreadStart(slave));
 				th.Start();
 				// wait until the window thread owns the window, so that calls reach it and shutdown closes it
-				while (!pgs.InvokeRequired && th.IsAlive) Thread.Sleep(10);
+				while (!(pgs.IsHandleCreated && pgs.InvokeRequired) && th.IsAlive) Thread.Sleep(10);
 			}
 		}
 
@@ -52,7 +52,9 @@ namespace CallArchiverHost
 		}
 		
 		public void updateStatus(String text) {
-			pgs.updateStatus(text);
+			// a closed window (after Retry, before init) has no thread to take the call
+			if (pgs.IsHandleCreated)
+				pgs.updateStatus(text);
 		}
 
 		public void showExceptionMode(StringCollection sc)
