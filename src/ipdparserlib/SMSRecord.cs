@@ -35,10 +35,9 @@ namespace ipdparserlib
                             chars[i] = (char)data[i];
                         }
                         Utils.Gsm2Iso(ref chars);
-                        // getText returns this ASCII decoding of the raw bytes, while the "text"
-                        // attribute holds the converted string.
-                        text = System.Text.Encoding.ASCII.GetString(data);
+                        // getText and the "text" attribute both hold the converted string.
                         String str = new String(chars);
+                        text = str;
                         // Dictionary.Add throws ArgumentException if a record has a second text
                         // field. The same holds for the "sent", "received" and "sent?" keys on a
                         // second 0x01 field.

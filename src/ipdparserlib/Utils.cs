@@ -39,11 +39,7 @@ namespace ipdparserlib
             // its original value, and values with no branch pass through unchanged. Some results
             // lie above 0xFF, so the output is not always one byte per char.
             for (int i = 0; i < data.Length; i++)
-                if (data[i] == '@')
-                {
-                    data[i] = '@';
-                }
-                else if (data[i] == 0x00)
+                if (data[i] == 0x00)
                 {
                     // A zero byte becomes a visible '@'. A trailing zero terminator therefore
                     // shows up unless the caller crops it, as makeStringCropLast does.
@@ -614,14 +610,16 @@ namespace ipdparserlib
             }
             else if (data.Length == 8)
             {
-                value = (int)data[0];
-                value |= ((int)data[1]) << 8;
-                value |= ((int)data[2]) << 16;
-                value |= ((int)data[3]) << 24;
-                value |= ((int)data[4]);
-                value |= ((int)data[5]) << 8;
-                value |= ((int)data[6]) << 16;
-                value |= ((int)data[7]) << 24;
+                // read as 64 bits; the int keeps the low 32, so a value that fits is exact
+                long wide = (long)data[0];
+                wide |= ((long)data[1]) << 8;
+                wide |= ((long)data[2]) << 16;
+                wide |= ((long)data[3]) << 24;
+                wide |= ((long)data[4]) << 32;
+                wide |= ((long)data[5]) << 40;
+                wide |= ((long)data[6]) << 48;
+                wide |= ((long)data[7]) << 56;
+                value = (int)wide;
             }
             else System.Console.WriteLine("Invalid Int found size: {0}", data.Length);
 
