@@ -219,6 +219,13 @@ namespace OpenNETCF.Desktop.Communication
         {
             File.WriteAllText(Path.Combine(m_folder, name), value);
         }
+
+        /// <summary>
+        /// A folder holds no handle: nothing to release.
+        /// </summary>
+        public void Close()
+        {
+        }
     }
 
     public static class CERegistry

@@ -277,9 +277,10 @@ namespace agentcomms
         {
             // Creates the key if it is missing, so the OpenSubKey below with write access finds
             // it.
-            OpenNETCF.Desktop.Communication.CERegistry.LocalMachine.CreateSubKey(key);
+            OpenNETCF.Desktop.Communication.CERegistry.LocalMachine.CreateSubKey(key).Close();
             OpenNETCF.Desktop.Communication.CERegistryKey m_rkSubKey = OpenNETCF.Desktop.Communication.CERegistry.LocalMachine.OpenSubKey(key, true);
             m_rkSubKey.SetValue(name, value);
+            m_rkSubKey.Close();
         }
         /// <summary>
         /// Any device error is logged and reported as false, the same result as a missing file.
