@@ -213,6 +213,7 @@ namespace CallArchiverHost
 
         private void button3_Click(object sender, EventArgs e)
         {
+            this.ShouldClose = true;
             this.Close();
         }
 
@@ -232,6 +233,7 @@ namespace CallArchiverHost
             if (!isClosing)
             {
                 Height = 240;
+                mode = MessageMode.NoDevice;
                 messageFormMode(MessageMode.NoDevice);
                 this.ShouldClose = false;
                 DialogResult = DialogResult.Retry;

@@ -218,6 +218,7 @@ namespace CallArchiverHost
                 configsKey.SetValue("archive.gmail.subject_label", config["archive.gmail.subject_label"], RegistryValueKind.String);
                 configsKey.SetValue("archive.gmail.max_days", config["archive.gmail.max_days"], RegistryValueKind.String);
                 configsKey.SetValue("archive.gmail.gds", config["archive.gmail.gds"], RegistryValueKind.String);
+                configsKey.Close();
             }
         }
 
@@ -233,6 +234,7 @@ namespace CallArchiverHost
             if (configsKey != null)
             {
                 configsKey.SetValue("first.run", 1, RegistryValueKind.DWord);
+                configsKey.Close();
             }
         }
 
@@ -696,6 +698,7 @@ namespace CallArchiverHost
                         // roaming or not
                         cmd2.Parameters.Add(new OleDbParameter("@roaming", roaming));
 
+                        cmd2.ExecuteNonQuery();
                         cmd2.Dispose();
 
                         if (calltype == "Outgoing")
@@ -756,34 +759,38 @@ namespace CallArchiverHost
             }
 
             BinaryReader br = new BinaryReader(File.OpenRead(filepath),Encoding.Unicode);
-
-            UInt32 magic = br.ReadUInt32();
-            UInt16 archiveversion = br.ReadUInt16();
-            UInt16 archiveSubversion = br.ReadUInt16();
-
-            byte[] fileGUID = br.ReadBytes(16);
-            byte[] dataGUID = br.ReadBytes(16);
-
-            UInt32 nPayload = br.ReadUInt32();
-
-            byte[] validationGUID = br.ReadBytes(16);
-
-            UInt16 validationChecksum = br.ReadUInt16();
-
-            if (magic != MAGIC_MA)
+            try
             {
-                ret = ValidationError.MALFORMED_HEADER;
-            }
-            else if (archiveversion != MA_VERSION)
-            {
-                ret = ValidationError.ARCHIVE_VERSION_NOT_SUPPORTED;
-            }
-            else
-            {
-                ret = ValidationError.VALID_ARCHIVE;
-            }
+                UInt32 magic = br.ReadUInt32();
+                UInt16 archiveversion = br.ReadUInt16();
+                UInt16 archiveSubversion = br.ReadUInt16();
 
-            br.Close();
+                byte[] fileGUID = br.ReadBytes(16);
+                byte[] dataGUID = br.ReadBytes(16);
+
+                UInt32 nPayload = br.ReadUInt32();
+
+                byte[] validationGUID = br.ReadBytes(16);
+
+                UInt16 validationChecksum = br.ReadUInt16();
+
+                if (magic != MAGIC_MA)
+                {
+                    ret = ValidationError.MALFORMED_HEADER;
+                }
+                else if (archiveversion != MA_VERSION)
+                {
+                    ret = ValidationError.ARCHIVE_VERSION_NOT_SUPPORTED;
+                }
+                else
+                {
+                    ret = ValidationError.VALID_ARCHIVE;
+                }
+            }
+            finally
+            {
+                br.Close();
+            }
 
             return ret;
         }
@@ -810,6 +817,7 @@ namespace CallArchiverHost
                 if (uacKey != null)
                 {
                     int value = (int)uacKey.GetValue("EnableLUA");
+                    uacKey.Close();
                     if (value == 0)
                     {
                         return UACstatus.UACDisabled;
@@ -817,7 +825,6 @@ namespace CallArchiverHost
 
                     return UACstatus.UACEnabled;
                 }
-                uacKey.Close();
             }
             catch (Exception)
             {
@@ -1191,8 +1198,8 @@ namespace CallArchiverHost
                                 cmd2.Parameters.Add(new OleDbParameter("@from_address", devicenumber));
                                 cmd2.Parameters.Add(new OleDbParameter("@from_name", devicenumber));
                                 cmd2.Parameters.Add(new OleDbParameter("@body", text));
-                                cmd2.Parameters.Add(new OleDbParameter("@to_address", to_names));
-                                cmd2.Parameters.Add(new OleDbParameter("@to_name", to_numbers));
+                                cmd2.Parameters.Add(new OleDbParameter("@to_address", to_numbers));
+                                cmd2.Parameters.Add(new OleDbParameter("@to_name", to_names));
                                 cmd2.Parameters.Add(new OleDbParameter("@devicetype", "windowsmobile"));
                                 cmd2.Parameters.Add(new OleDbParameter("@devicename", ""));
                                 cmd2.Parameters.Add(new OleDbParameter("@messageflags", flags));
@@ -1545,8 +1552,8 @@ namespace CallArchiverHost
                                 cmd2.Parameters.Add(new OleDbParameter("@from_address", devicenumber));
                                 cmd2.Parameters.Add(new OleDbParameter("@from_name", devicenumber));
                                 cmd2.Parameters.Add(new OleDbParameter("@body", text));
-                                cmd2.Parameters.Add(new OleDbParameter("@to_address", to_name));
-                                cmd2.Parameters.Add(new OleDbParameter("@to_name", to_number));
+                                cmd2.Parameters.Add(new OleDbParameter("@to_address", to_number));
+                                cmd2.Parameters.Add(new OleDbParameter("@to_name", to_name));
                                 cmd2.Parameters.Add(new OleDbParameter("@devicetype", "blackberry"));
                                 cmd2.Parameters.Add(new OleDbParameter("@devicename", ""));
                                 cmd2.Parameters.Add(new OleDbParameter("@message_flags", message_flags));
@@ -1795,9 +1802,11 @@ namespace CallArchiverHost
 
             try
             {
-                EventLog log = new EventLog();
-                log.Source = sSource;
-                log.WriteEntry(ErrorDescription, type);
+                using (EventLog log = new EventLog())
+                {
+                    log.Source = sSource;
+                    log.WriteEntry(ErrorDescription, type);
+                }
             }
             catch (Exception)
             {
@@ -2027,6 +2036,7 @@ namespace CallArchiverHost
                 item.ReceivedTime = DateTime.Now;
                 item.Subject = "Welcome to MobileArchiver for Outlook";
                 item.Body = "Thank you for your interest MobileArchiver for Outlook";
+                item.Save();
             }
             catch (Exception)
             {
@@ -2340,6 +2350,11 @@ namespace CallArchiverHost
                             catch (Exception parseex)
                             {
                                 LogInfo(string.Format("Exception: {0}", parseex.ToString()));
+                            }
+
+                            if (backup == null)
+                            {
+                                throw new Exception(string.Format("IPD not parsed: <{0}>", config["ipdfilename"]));
                             }
                         }
 

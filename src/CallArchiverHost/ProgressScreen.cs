@@ -116,7 +116,7 @@ namespace CallArchiverHost
 			{
 				target.Text +="  ";
 			}
-		    target.Text = "version " +System.Reflection.Assembly.GetExecutingAssembly().GetName().Version;
+		    target.Text += "version " +System.Reflection.Assembly.GetExecutingAssembly().GetName().Version;
 		    
 		    target.Text += " - evaluation";
 		}
@@ -163,7 +163,7 @@ namespace CallArchiverHost
 		
 		 /// <summary>
 		 /// Posts the lines as UTF-8 plain text and returns the response body as suggested
-		 /// solutions. Any failure returns "".
+		 /// solutions. Any failure returns null.
 		 /// </summary>
 		 public static string LogSubmit(StringCollection sc)
 		 {
@@ -189,27 +189,30 @@ namespace CallArchiverHost
 	            req.ContentType = "text/plain";
 	            req.ContentLength = data.Length;
 	             
-	            Stream stwriter = req.GetRequestStream();
-	            stwriter.Write(data,0,data.Length);
-	            stwriter.Close();
+	            using (Stream stwriter = req.GetRequestStream())
+	            {
+	            	stwriter.Write(data,0,data.Length);
+	            }
 	            
 	            
-	            WebResponse reqresp = req.GetResponse();
-	            // ContentLength is -1 when the server sends no length, so such a response counts
-	            // as no solutions.
-	            if (reqresp.ContentLength > 2)
-	           	{
-	           		Stream stream = reqresp.GetResponseStream();
-	           		StreamReader reader = new StreamReader(stream);
-	           		result = reader.ReadToEnd();
-	           		reader.Close();
-	           		stream.Close();
-	           	}
-	            reqresp.Close();
+	            using (WebResponse reqresp = req.GetResponse())
+	            {
+	                // ContentLength is -1 when the server sends no length, so such a response counts
+	                // as no solutions.
+	                if (reqresp.ContentLength > 2)
+	           	    {
+	           	    	using (Stream stream = reqresp.GetResponseStream())
+	           	    	using (StreamReader reader = new StreamReader(stream))
+	           	    	{
+	           	    		result = reader.ReadToEnd();
+	           	    	}
+	           	    }
+	            }
 
         	}
             catch (Exception )
             {
+            	result = null;
             }
             
             return result;
@@ -227,6 +230,12 @@ namespace CallArchiverHost
 			// button. The email text is sent as the last line.
 			m_sc.Add(contactEmail.Text);
 			string listofsolutions = LogSubmit(m_sc);
+			if (listofsolutions == null)
+			{
+				m_sc.RemoveAt(m_sc.Count - 1);
+				progressBox.Text = "Logs could not be submitted.";
+				return;
+			}
 			if (listofsolutions.Length > 0)
 			{
 				errorbox.Text = listofsolutions;

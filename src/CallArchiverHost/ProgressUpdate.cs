@@ -29,8 +29,9 @@ namespace CallArchiverHost
 			if (m_showprogress == "true") {
 				th = new Thread(new ThreadStart(slave));
 				th.Start();
-				// wait until the window thread owns the window, so that calls reach it and shutdown closes it
-				while (!(pgs.IsHandleCreated && pgs.InvokeRequired) && th.IsAlive) Thread.Sleep(10);
+				// wait until the window thread owns the window and shows it, so that calls reach it and
+				// shutdown closes it
+				while (!(pgs.IsHandleCreated && pgs.InvokeRequired && pgs.Visible) && th.IsAlive) Thread.Sleep(10);
 			}
 		}
 

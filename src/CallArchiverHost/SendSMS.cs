@@ -338,6 +338,7 @@ namespace CallArchiverHost
 			cb.ShowDialog();
 			// The text is copied back however the dialog was closed.
 			addresses.Text = cb.addresses.Text;
+			cb.Dispose();
 		}
 		#endregion
 		

@@ -40,6 +40,8 @@ namespace CallArchiverHost
 
         private void Settings_Activated(object sender, EventArgs e)
         {
+            // the fields are filled once; a later activation keeps the user's edits
+            this.Activated -= Settings_Activated;
             nupDays.Minimum = 0;
             nupDays.Maximum = 360;
 

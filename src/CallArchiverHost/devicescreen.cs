@@ -84,9 +84,11 @@ namespace CallArchiverHost
             // Any failure while writing is swallowed, so logging never throws to the caller.
             try
             {
-                System.Diagnostics.EventLog oLog = new System.Diagnostics.EventLog();
-                oLog.Source = CallerID;
-                oLog.WriteEntry(ErrorDescription);
+                using (System.Diagnostics.EventLog oLog = new System.Diagnostics.EventLog())
+                {
+                    oLog.Source = CallerID;
+                    oLog.WriteEntry(ErrorDescription);
+                }
             }
             catch (Exception)
             {
