@@ -62,7 +62,7 @@ namespace CallArchiverHost.Tests
                 .Call(1, "+15550111", "Ann Lee", new DateTime(2026, 12, 1, 10, 0, 0), 125)
                 .Call(0, "+15550122", "Bob Ray", new DateTime(2026, 12, 2, 11, 0, 0), 60)
                 .Sms(true, "+15550111", "See you at noon", new DateTime(2026, 12, 3, 9, 0, 0))
-                .Sms(false, "+15550122", "Running late", new DateTime(2026, 12, 3, 9, 30, 0))
+                .Sms(false, "+15550122", "Running late, owe you \u00015", new DateTime(2026, 12, 3, 9, 30, 0))
                 .Save(Path.Combine(Environment.GetEnvironmentVariable("APPDATA"), "backup.ipd"));
             Assert.True(IDPparser.validate(ipd));
 
@@ -76,7 +76,8 @@ namespace CallArchiverHost.Tests
             Assert.Equal(2, Scalar(db, "SELECT COUNT(*) FROM calllog"));
             Assert.Equal(2, Scalar(db, "SELECT COUNT(*) FROM smslog"));
             Assert.Equal("Ann Lee", Scalar(db, "SELECT contactname FROM calllog WHERE calltype='Outgoing'"));
-            Assert.Equal("Running late", Scalar(db, "SELECT body FROM smslog WHERE folder='Inbox - Eval'"));
+            Assert.Equal("Running late, owe you £5", Scalar(db, "SELECT body FROM smslog WHERE folder='Inbox - Eval'"));
+            Assert.Equal("+15550111", Scalar(db, "SELECT to_address FROM smslog WHERE folder='Sent Items - Eval'"));
             db.Close();
 
             Assert.Equal(1, Reopened(config, config["inbox"]).Items.Count);
@@ -143,7 +144,8 @@ namespace CallArchiverHost.Tests
                 "call|Outgoing|+15550111|Ann Lee|2026-12-01 10:00:00|2026-12-01 10:05:00|0\n" +
                 "call|Missed|+15550122|Bob Ray|2026-12-02 11:00:00|2026-12-02 11:00:00|1\n" +
                 "sms|Inbox|2026-12-03 09:00:00|1|Bob Ray|+15550122||Running late\n" +
-                "sms|Inbox\\Friends|2026-12-03 10:00:00|0|Ann Lee|+15550111||Lunch?\n");
+                "sms|Inbox\\Friends|2026-12-03 10:00:00|0|Ann Lee|+15550111||Lunch?\n" +
+                "sms|Sent Items|2026-12-03 11:00:00|0|||Ann Lee:+15550111|On my way\n");
             Program.setupAgentFiles(config);
 
             for (int run = 0; run < 2; run++)
@@ -161,12 +163,36 @@ namespace CallArchiverHost.Tests
             Assert.True(File.Exists(Path.Combine(phone, "MobileArchiver.agent", config["agentexe"])));
             OleDbConnection db = Open(config);
             Assert.Equal(2, Scalar(db, "SELECT COUNT(*) FROM calllog"));
-            Assert.Equal(2, Scalar(db, "SELECT COUNT(*) FROM smslog"));
+            Assert.Equal(3, Scalar(db, "SELECT COUNT(*) FROM smslog"));
+            Assert.Equal("+15550111,", Scalar(db, "SELECT to_address FROM smslog WHERE folder='Sent Items'"));
             Assert.Equal("Lunch?", Scalar(db, "SELECT body FROM smslog WHERE folder='Inbox\u000BFriends'"));
             db.Close();
             Assert.Equal(1, Reopened(config, "Inbox", "Friends").Items.Count);
             Assert.Equal(2, Reopened(config, "Journal").Items.Count);
             Assert.Equal(1, Reopened(config, config["inbox"]).Items.Count);
+        }
+
+        [Fact]
+        public void TextCallLogIsStoredOnce()
+        {
+            Dictionary<string, string> config = Fixture.NewConfig();
+            File.WriteAllText(config["localcalllog"],
+                "+15550100\r\nOutgoing, +15550111, 12/01/2026 10:00:00, 12/01/2026 10:05:00, True, False, Ann Lee\r\n", Encoding.Unicode);
+            for (int run = 0; run < 2; run++)
+            {
+                Run(config, (f, conn, store) => Program.handleCallLog(config, f[0], f[1], conn));
+            }
+
+            OleDbConnection db = Open(config);
+            Assert.Equal(1, Scalar(db, "SELECT COUNT(*) FROM calllog"));
+            db.Close();
+            Assert.Equal(1, Reopened(config, config["sentitems"]).Items.Count);
+        }
+
+        [Fact]
+        public void EightByteFieldKeepsItsValue()
+        {
+            Assert.Equal(-5, Utils.makeInt(BitConverter.GetBytes(-5L)));
         }
 
         [Fact]

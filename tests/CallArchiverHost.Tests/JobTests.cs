@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using System.Xml;
 using agentcomms;
@@ -91,6 +92,56 @@ namespace CallArchiverHost.Tests
             Assert.Equal(2000, entries.Count);
             Assert.Equal("old 2", entries[0].Attributes["desc"].Value);
             Assert.Equal("new 2", entries[1999].Attributes["desc"].Value);
+        }
+
+        [Fact]
+        public void ProgressWindowClosesRightAfterItOpens()
+        {
+            for (int i = 0; i < 20; i++)
+            {
+                ProgressUpdate progress = new ProgressUpdate();
+                progress.init();
+                Thread shutdown = new Thread(progress.shutdown);
+                shutdown.Start();
+                bool closed = shutdown.Join(5000);
+                if (!closed)
+                {
+                    progress.pgs.CloseWindow();
+                }
+                Assert.True(closed, "shutdown " + i);
+            }
+        }
+
+        private class SettingsWindow : Settings
+        {
+            public void Activate(EventArgs e)
+            {
+                OnActivated(e);
+            }
+        }
+
+        [Fact]
+        public void SettingsKeepEditsWhenActivatedAgain()
+        {
+            SettingsWindow window = new SettingsWindow();
+            window.m_config = Fixture.NewConfig();
+            TextBox host = (TextBox)typeof(Settings).GetField("txtHost", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(window);
+            window.Activate(EventArgs.Empty);
+            Assert.Equal("smtp.gmail.com", host.Text);
+            host.Text = "mail.example";
+            window.Activate(EventArgs.Empty);
+            Assert.Equal("mail.example", host.Text);
+        }
+
+        [Fact]
+        public void ErrorMessageCloseButtonClosesIt()
+        {
+            MessageForm form = new MessageForm();
+            form.mode = MessageMode.Exception;
+            form.log = new System.Collections.Specialized.StringCollection();
+            form.Show();
+            typeof(MessageForm).GetMethod("button3_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, EventArgs.Empty });
+            Assert.False(form.Visible);
         }
 
         private class SendWindow : SendSMS
