@@ -2341,7 +2341,7 @@ namespace CallArchiverHost
                         {
                             progressscreen.updateStatus("processing file...");
                             LogInfo(string.Format("processing IPD: <{0}>", config["ipdfilename"]));
-                            IDPparser parser = new IDPparser(config["ipdfilename"]);
+                            IPDParser parser = new IPDParser(config["ipdfilename"]);
                             try
                             {
                                 backup = parser.parse();

@@ -16,7 +16,7 @@ namespace CallArchiverHost
         private void InitializeComponent()
         {
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(DeviceScreen));
-            this.btnBrowseIDP = new System.Windows.Forms.Button();
+            this.btnBrowseIPD = new System.Windows.Forms.Button();
             this.textBBIPDpath = new System.Windows.Forms.TextBox();
             this.labelVersion = new System.Windows.Forms.Label();
             this.evaluation = new System.Windows.Forms.Label();
@@ -34,17 +34,17 @@ namespace CallArchiverHost
             this.panelBBOptions.SuspendLayout();
             this.SuspendLayout();
             // 
-            // btnBrowseIDP
+            // btnBrowseIPD
             // 
-            this.btnBrowseIDP.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
-            this.btnBrowseIDP.Location = new System.Drawing.Point(389, 52);
-            this.btnBrowseIDP.Name = "btnBrowseIDP";
-            this.btnBrowseIDP.Size = new System.Drawing.Size(70, 22);
-            this.btnBrowseIDP.TabIndex = 16;
-            this.btnBrowseIDP.Text = "browse...";
-            this.btnBrowseIDP.TextAlign = System.Drawing.ContentAlignment.TopCenter;
-            this.btnBrowseIDP.UseVisualStyleBackColor = true;
-            this.btnBrowseIDP.Click += new System.EventHandler(this.btnBrowseIDP_Click);
+            this.btnBrowseIPD.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
+            this.btnBrowseIPD.Location = new System.Drawing.Point(389, 52);
+            this.btnBrowseIPD.Name = "btnBrowseIPD";
+            this.btnBrowseIPD.Size = new System.Drawing.Size(70, 22);
+            this.btnBrowseIPD.TabIndex = 16;
+            this.btnBrowseIPD.Text = "browse...";
+            this.btnBrowseIPD.TextAlign = System.Drawing.ContentAlignment.TopCenter;
+            this.btnBrowseIPD.UseVisualStyleBackColor = true;
+            this.btnBrowseIPD.Click += new System.EventHandler(this.btnBrowseIPD_Click);
             // 
             // textBBIPDpath
             // 
@@ -138,7 +138,7 @@ namespace CallArchiverHost
             // 
             this.panelBBOptions.Controls.Add(this.btnProcessBB);
             this.panelBBOptions.Controls.Add(this.labelBBdesc);
-            this.panelBBOptions.Controls.Add(this.btnBrowseIDP);
+            this.panelBBOptions.Controls.Add(this.btnBrowseIPD);
             this.panelBBOptions.Controls.Add(this.textBBIPDpath);
             this.panelBBOptions.Location = new System.Drawing.Point(20, 54);
             this.panelBBOptions.Name = "panelBBOptions";
@@ -203,7 +203,7 @@ namespace CallArchiverHost
             this.PerformLayout();
         }
 
-        private System.Windows.Forms.Button btnBrowseIDP;
+        private System.Windows.Forms.Button btnBrowseIPD;
         private System.Windows.Forms.TextBox textBBIPDpath;
         private System.Windows.Forms.Label labelVersion;
         private System.Windows.Forms.Label evaluation;

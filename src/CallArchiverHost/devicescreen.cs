@@ -144,7 +144,7 @@ namespace CallArchiverHost
             linkBuyNow.Visible = true;
         }
 
-        private void btnBrowseIDP_Click(object sender, EventArgs e)
+        private void btnBrowseIPD_Click(object sender, EventArgs e)
         {
             string path = textBBIPDpath.Text.Length == 0 ? "" : Path.GetDirectoryName(textBBIPDpath.Text);
             openFileDialog.FileName = Path.GetFileName(textBBIPDpath.Text);
@@ -165,8 +165,8 @@ namespace CallArchiverHost
                     MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
             }
-            // check if valid IDP file:
-            if (ipdparserlib.IDPparser.validate(textBBIPDpath.Text) == false)
+            // check if valid IPD file:
+            if (ipdparserlib.IPDParser.validate(textBBIPDpath.Text) == false)
             {
                 MessageBox.Show("Invalid file format.", "Error",
                     MessageBoxButtons.OK, MessageBoxIcon.Error);

@@ -64,11 +64,11 @@ namespace CallArchiverHost.Tests
                 .Sms(true, "+15550111", "See you at noon", new DateTime(2026, 12, 3, 9, 0, 0))
                 .Sms(false, "+15550122", "Running late, owe you \u00015", new DateTime(2026, 12, 3, 9, 30, 0))
                 .Save(Path.Combine(Environment.GetEnvironmentVariable("APPDATA"), "backup.ipd"));
-            Assert.True(IDPparser.validate(ipd));
+            Assert.True(IPDParser.validate(ipd));
 
             for (int run = 0; run < 2; run++)
             {
-                InteractivePagerBackup backup = new IDPparser(ipd).parse();
+                InteractivePagerBackup backup = new IPDParser(ipd).parse();
                 Run(config, (f, conn, store) => Program.handleIPDbackup(backup, config, f[0], f[1], f[2], f[3], f[4], conn, store));
             }
 
@@ -211,7 +211,7 @@ namespace CallArchiverHost.Tests
                 Assert.Equal(header[1] == 1 ? Program.ValidationError.MALFORMED_HEADER : Program.ValidationError.ARCHIVE_VERSION_NOT_SUPPORTED,
                     Program.IsValidArchive(path));
             }
-            Assert.False(IDPparser.validate(path));
+            Assert.False(IPDParser.validate(path));
         }
     }
 }

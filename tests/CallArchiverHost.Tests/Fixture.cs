@@ -38,7 +38,7 @@ namespace CallArchiverHost.Tests
         }
 
         /// <summary>
-        /// A backup in the layout IDPparser reads: the header line, the database names, then
+        /// A backup in the layout IPDParser reads: the header line, the database names, then
         /// records of fields (length, type, data).
         /// </summary>
         public class Backup

@@ -8,14 +8,14 @@ namespace ipdparserlib
 	/// Walks a backup file one field at a time through ReadingState, reading only as many bytes as
 	/// the current state needs.
 	/// </summary>
-	internal class IDPparser
+	internal class IPDParser
 	{
 		protected string m_fileName;
 		protected static string m_header = "Inter@ctive Pager Backup/Restore File";
 		
 		protected enum ReadingState {HEADER, LINEFEED, VERSION, DATABASECOUNT, DATABASENAMESEPARATOR, DATABASENAMELENGTH, DATABASENAME, DATABASEID, RECORDLENGTH, RECORDDBEVERSION, DATABASERECORDHANDLE, RECORDUNIQUEID, FIELDLENGTH, FIELDTYPE, FIELDDATA};
 		
-		public IDPparser(string fileName)
+		public IPDParser(string fileName)
 		{
 			m_fileName = fileName;
 		}
