@@ -501,12 +501,12 @@ namespace CallArchiverHost
             {
                 throw new Exception("Failed to logon to Outlook session");
             }
-            RDOPstStore smsstorexx = tempsession.Stores.AddPSTStore(config["smsstorepath"],
+            RDOPstStore tempsmsstore = tempsession.Stores.AddPSTStore(config["smsstorepath"],
                     2,
                     "MobileArchiver");
 
-            smsstorexx.Save();
-            smsstorexx.Remove();
+            tempsmsstore.Save();
+            tempsmsstore.Remove();
 
             tempsession.Logoff();
             tempsession = null;
@@ -1080,8 +1080,8 @@ namespace CallArchiverHost
                             string text = ReadCountedString(sr);
                             short n_recipients = (short)sr.ReadUInt16();
 
-                            StringCollection to_numbers_coll = new StringCollection();
                             StringCollection to_names_coll = new StringCollection();
+                            StringCollection to_numbers_coll = new StringCollection();
                             string to_names = "";
                             string to_numbers = "";
 
@@ -1090,8 +1090,8 @@ namespace CallArchiverHost
                                 string to_name = ReadCountedString(sr);
                                 string to_number = ReadCountedString(sr);
 
-                                to_numbers_coll.Add(to_name);
-                                to_names_coll.Add(to_number);
+                                to_names_coll.Add(to_name);
+                                to_numbers_coll.Add(to_number);
 
                                 to_names += to_name.Replace(",", ",,") + ",";
                                 to_numbers += to_number.Replace(",", ",,") + ",";
@@ -1125,7 +1125,7 @@ namespace CallArchiverHost
                             item.Subject = text.Length > MAXSUBJECT ? text.Substring(0, MAXSUBJECT) + "..." : text;
 
 
-                            if (to_numbers_coll.Count == 0)
+                            if (to_names_coll.Count == 0)
                             {
                                 // 'sent items' special
                                 item.Recipients.AddEx(devicenumber, devicenumber, @"mobile phone", @"");
@@ -1173,9 +1173,9 @@ namespace CallArchiverHost
                             }
                             else
                             {
-                                for (int i = 0; i < to_numbers_coll.Count; i++)
+                                for (int i = 0; i < to_names_coll.Count; i++)
                                 {
-                                    item.Recipients.AddEx(to_numbers_coll[i], to_names_coll[i], @"mobile phone", @"");
+                                    item.Recipients.AddEx(to_names_coll[i], to_numbers_coll[i], @"mobile phone", @"");
                                 }
 
                                 item.set_Fields(0x3A1C001E, to_numbers.Remove(to_numbers.Length-1));
