@@ -223,7 +223,7 @@ namespace agentcomms
         }
         public int getMemoryLoad()
         {
-            OpenNETCF.Desktop.Communication.MEMORYSTATUS ms;
+            MEMORYSTATUS ms;
             m_rapi.GetDeviceMemoryStatus(out ms);
             // Percentage of device memory in use, as reported in the memory status structure.
             return ms.dwMemoryLoad;
@@ -277,10 +277,10 @@ namespace agentcomms
         {
             // Creates the key if it is missing, so the OpenSubKey below with write access finds
             // it.
-            OpenNETCF.Desktop.Communication.CERegistry.LocalMachine.CreateSubKey(key).Close();
-            OpenNETCF.Desktop.Communication.CERegistryKey m_rkSubKey = OpenNETCF.Desktop.Communication.CERegistry.LocalMachine.OpenSubKey(key, true);
-            m_rkSubKey.SetValue(name, value);
-            m_rkSubKey.Close();
+            CERegistry.LocalMachine.CreateSubKey(key).Close();
+            CERegistryKey subKey = CERegistry.LocalMachine.OpenSubKey(key, true);
+            subKey.SetValue(name, value);
+            subKey.Close();
         }
         /// <summary>
         /// Any device error is logged and reported as false, the same result as a missing file.
@@ -299,16 +299,14 @@ namespace agentcomms
         }
         public int getFileAttributes(string filepath)
         {
-            RAPI.RAPIFileAttributes attribs = m_rapi.GetDeviceFileAttributes(filepath);
             // The flag bits are returned as a plain int, so callers test them against the
             // RAPIFileAttributes values.
-            return (int)attribs;
+            return (int)m_rapi.GetDeviceFileAttributes(filepath);
         }
         public DateTime getFileTime(string filepath)
         {
-             // Returns the last access time, not the write or creation time.
-             DateTime fileTime = m_rapi.GetDeviceFileTime (filepath, RAPI.RAPIFileTime.LastAccessTime);
-             return fileTime;
+            // Returns the last access time, not the write or creation time.
+            return m_rapi.GetDeviceFileTime(filepath, RAPI.RAPIFileTime.LastAccessTime);
         }
         public long getFileSize(string filepath)
         {
