@@ -241,11 +241,11 @@ namespace ipdparserlib
 								// back by the excess so the next record id is read from the
 								// record's stated end.
 								if (l_read_length > l_currentRecord.getLength()) {
-									long l_x = fs.Position;
+									long l_position = fs.Position;
 
 									fs.Position -= (l_read_length - l_currentRecord.getLength());
 									
-									Console.WriteLine("ooops! {0} {1} {2} {3}", l_read_length, l_currentRecord.getLength(), l_x, fs.Position);
+									Console.WriteLine("ooops! {0} {1} {2} {3}", l_read_length, l_currentRecord.getLength(), l_position, fs.Position);
 								}
 									
 								// More fields are read until the byte count reaches the record
@@ -258,13 +258,7 @@ namespace ipdparserlib
 										Console.WriteLine("{0} {1}", l_read_length, l_currentRecord.getLength());
 									}
 								}
-									
-								if(l_IPBackup.databaseNames()[l_DBId].Equals("Phone Call Logs")) {
-								}
-								
-								if (l_IPBackup.databaseNames()[l_DBId].Equals("SMS Messages") && l_currentState == ReadingState.DATABASEID) {
-								}
-								
+
 								break;
 								
 							default:

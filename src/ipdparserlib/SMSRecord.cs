@@ -63,10 +63,10 @@ namespace ipdparserlib
                     // the latest value.
                     if (attributes.ContainsKey("number"))
                     {
-                        String name = (String)attributes["number"];
-                        if(name.Length == 0)
+                        String stored = (String)attributes["number"];
+                        if(stored.Length == 0)
                             break;
-                        attributes["number"] = String.Format("{0}, {1}", name, number);
+                        attributes["number"] = String.Format("{0}, {1}", stored, number);
                     }
                     else
                         attributes.Add("number", number);
