@@ -13,7 +13,7 @@ namespace CallArchiverHost
         public enum devicelist { noneselected, winmo, blackberry };
         public Dictionary<string, string> m_config;
 
-        public DeviceScreen.devicelist chosenDevice;
+        public devicelist chosenDevice;
 
         protected bool showWinmo;
         protected bool showBB;
@@ -190,8 +190,7 @@ namespace CallArchiverHost
             {
                 installGuid = m_config["installguid"];
             }
-            string s = "http://shop.example/goto.php?buynow&installguid={0}&v={1}&s={2}&edit={3}";
-            System.Diagnostics.Process.Start(string.Format(s,
+            System.Diagnostics.Process.Start(string.Format("http://shop.example/goto.php?buynow&installguid={0}&v={1}&s={2}&edit={3}",
                 installGuid,
                 m_config["appversion"],
                 m_config["shop"],

@@ -393,7 +393,7 @@ namespace CallArchiverHost
             object value = null;
 
 
-            query = string.Format(@"SELECT MAX(starttm) FROM calllog");
+            query = @"SELECT MAX(starttm) FROM calllog";
             cmd.CommandText = query;
             value = cmd.ExecuteScalar();
             if (value != System.DBNull.Value)
@@ -403,7 +403,7 @@ namespace CallArchiverHost
             LogInfo(string.Format("cdr date {0}", config["cdr_date"]));
 
 
-            query = string.Format(@"SELECT MAX(ts) FROM smslog");
+            query = @"SELECT MAX(ts) FROM smslog";
             cmd.CommandText = query;
             value = cmd.ExecuteScalar();
             if (value != System.DBNull.Value)
@@ -414,7 +414,7 @@ namespace CallArchiverHost
             
             Dictionary<string, string> timelist = new Dictionary<string, string>();
 
-            query = string.Format(@"SELECT DISTINCT(folder) FROM smslog");
+            query = @"SELECT DISTINCT(folder) FROM smslog";
             cmd.CommandText = query;
             OleDbDataReader reader = cmd.ExecuteReader();
             while (reader.Read())
@@ -475,11 +475,8 @@ namespace CallArchiverHost
                 }
 
                 bw.Write(regkey);
-                int max = 0;
-                max = int.Parse(config["maxsms"]);
-                bw.Write(max);
-                max = int.Parse(config["maxcdr"]);
-                bw.Write(max);
+                bw.Write(int.Parse(config["maxsms"]));
+                bw.Write(int.Parse(config["maxcdr"]));
             }
             finally
             {
@@ -838,16 +835,13 @@ namespace CallArchiverHost
             Int16 avail = binstream.ReadInt16();
 
             byte[] data = binstream.ReadBytes(avail);
-            Encoding uni = Encoding.Unicode;
 
-            return (uni.GetString(data));
+            return Encoding.Unicode.GetString(data);
         }
 
         public static void WriteCountedString(BinaryWriter binstream, string str)
         {
-            Encoding uni = Encoding.Unicode;
-
-            byte[] data = uni.GetBytes(str);
+            byte[] data = Encoding.Unicode.GetBytes(str);
             binstream.Write((Int16)data.Length);
             binstream.Write(data);
         }
@@ -997,7 +991,7 @@ namespace CallArchiverHost
                             if (calltype == CallType.Outgoing)
                             {
                                 // outgoing
-                                RDOMail item = (RDOMail)sentitems.Items.Add(sentitems.DefaultItemType);
+                                RDOMail item = sentitems.Items.Add(sentitems.DefaultItemType);
 
                                 item.Categories = "Outgoing";
                                 item.Subject = string.Format(config["sentitemssubject"], calltype, contactname, contactnumber);
@@ -1036,7 +1030,7 @@ namespace CallArchiverHost
                             else
                             {
                                 // incoming
-                                RDOMail item = (RDOMail)inbox.Items.Add(inbox.DefaultItemType);
+                                RDOMail item = inbox.Items.Add(inbox.DefaultItemType);
 
                                 item.Categories = (calltype == CallType.Incoming) ? "Incoming" : "Missed";
                                 item.Subject = string.Format(config["inboxsubject"], calltype, contactname, contactnumber);
@@ -1119,7 +1113,7 @@ namespace CallArchiverHost
                             OleDbCommand cmd2 = conn.CreateCommand();
 
                             int folderbefore = current_folder.Items.Count;
-                            RDOMail item = (RDOMail)current_folder.Items.Add("IPM.Note");
+                            RDOMail item = current_folder.Items.Add("IPM.Note");
 
                             item.ReceivedTime = timestamp;
                             item.Subject = text.Length > MAXSUBJECT ? text.Substring(0, MAXSUBJECT) + "..." : text;
@@ -1379,7 +1373,7 @@ namespace CallArchiverHost
                             if (direction == CallType.Outgoing)
                             {
                                 // outgoing
-                                RDOMail item = (RDOMail)sentitems.Items.Add(sentitems.DefaultItemType);
+                                RDOMail item = sentitems.Items.Add(sentitems.DefaultItemType);
 
                                 item.Categories = "Outgoing";
                                 item.Subject = string.Format(config["sentitemssubject"], direction, contactname, contactnumber);
@@ -1418,7 +1412,7 @@ namespace CallArchiverHost
                             else
                             {
                                 // incoming
-                                RDOMail item = (RDOMail)inbox.Items.Add(inbox.DefaultItemType);
+                                RDOMail item = inbox.Items.Add(inbox.DefaultItemType);
 
                                 item.Categories = (direction == CallType.Incoming) ? "Incoming" : "Missed";
                                 item.Subject = string.Format(config["inboxsubject"], direction, contactname, contactnumber);
@@ -1521,7 +1515,7 @@ namespace CallArchiverHost
                             
                             string backupfolder = targeted_folder.Name;
                             int folderbefore = targeted_folder.Items.Count;
-                            RDOMail item = (RDOMail)targeted_folder.Items.Add("IPM.Note");
+                            RDOMail item = targeted_folder.Items.Add("IPM.Note");
 
                             item.ReceivedTime = event_time;
                             item.Subject = text.Length > MAXSUBJECT ? text.Substring(0, MAXSUBJECT) + "..." : text;
@@ -1878,9 +1872,7 @@ namespace CallArchiverHost
         {
             try
             {
-                string url = "";
-
-                url = @"http://archiver.example/errreporting.php";
+                string url = @"http://archiver.example/errreporting.php";
 
                 HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
 
@@ -2032,7 +2024,7 @@ namespace CallArchiverHost
 
             try
             {
-                RDOMail item = (RDOMail)sms_folder.Items.Add("IPM.Note");
+                RDOMail item = sms_folder.Items.Add("IPM.Note");
                 item.ReceivedTime = DateTime.Now;
                 item.Subject = "Welcome to MobileArchiver for Outlook";
                 item.Body = "Thank you for your interest MobileArchiver for Outlook";

@@ -170,11 +170,9 @@ namespace CallArchiverHost
 		 	string result = "";
 		 	try
         	{
-	            string retmatches = "";
+	            string url = "http://errorreports.example/errreporting.php";
 
-				retmatches = "http://errorreports.example/errreporting.php";
-
-	            HttpWebRequest req = (HttpWebRequest)WebRequest.Create(retmatches);
+	            HttpWebRequest req = (HttpWebRequest)WebRequest.Create(url);
 	            req.Method = "POST";
 				req.Headers["application"]= "mobilearchiver";
 	            StringBuilder sb = new StringBuilder();

@@ -68,8 +68,7 @@ namespace CallArchiverHost
 			if (th != null)
 				th.Join();
 			// Read after Join, so the value is the one set when the dialog closed.
-			DialogResult val = pgs.DialogResult;
-			return val;
+			return pgs.DialogResult;
 		}
 		
 		public void shutdown() {

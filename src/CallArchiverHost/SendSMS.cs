@@ -136,9 +136,9 @@ namespace CallArchiverHost
 			}
 			
 			string converted;
-			List<recipientdata> r = grepRecipients(addresses.Text, out converted);
+			List<recipientdata> recipients = grepRecipients(addresses.Text, out converted);
 			
-			if (r.Count == 0) 
+			if (recipients.Count == 0) 
 			{
 				addresses.Focus();
 				addresses.Text = "Please enter a valid contact number or choose a contact from the address book";
@@ -160,8 +160,8 @@ namespace CallArchiverHost
 			// so it exists even when no device is connected.
 			using (BinaryWriter bw = new BinaryWriter(System.IO.File.Create(m_config["agentsmsconfpath"]),Encoding.Unicode))
 			{
-				bw.Write((short)r.Count);
-				foreach (recipientdata rd  in r)
+				bw.Write((short)recipients.Count);
+				foreach (recipientdata rd  in recipients)
 				{
 					Program.WriteCountedString(bw,rd.displayname);
 					Program.WriteCountedString(bw,rd.number);

@@ -170,12 +170,12 @@ namespace CallArchiverHost
           if (m_config.ContainsKey("installguid"))
             guid = m_config["installguid"];
           
-          string s8 = "http://registration.example/postregister.php?installguid={0}&v={1}&s={2}&edit={3}";
-          string s9 = string.Format(s8,guid,m_config["appversion"],m_config["shop"],m_config["edition"]);
+          string url = string.Format("http://registration.example/postregister.php?installguid={0}&v={1}&s={2}&edit={3}",
+            guid, m_config["appversion"], m_config["shop"], m_config["edition"]);
           
           // The registration URL opens in the default browser. Any failure is swallowed, so the
           // key stays registered locally either way.
-          Process.Start(s9);
+          Process.Start(url);
         }
         catch (Exception)
         {
