@@ -139,8 +139,6 @@ namespace CallArchiverHost
             }
             this.evaluation.Visible = false;
             this.labelVersion.Visible = true;
-            linkBuyNow.Visible = false;
-
             linkBuyNow.Visible = true;
         }
 
