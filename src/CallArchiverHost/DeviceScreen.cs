@@ -68,26 +68,26 @@ namespace CallArchiverHost
         /// </summary>
         public static void LogString(string ErrorDescription)
         {
-            string CallerID = "MobileArchiver";
+            string source = "MobileArchiver";
 
             try
             {
-                if (!System.Diagnostics.EventLog.SourceExists(CallerID))
+                if (!System.Diagnostics.EventLog.SourceExists(source))
                 {
-                    System.Diagnostics.EventLog.CreateEventSource(CallerID, CallerID);
+                    System.Diagnostics.EventLog.CreateEventSource(source, source);
                 }
             }
             catch (Exception)
             {
-                CallerID = "Application";
+                source = "Application";
             }
             // Any failure while writing is swallowed, so logging never throws to the caller.
             try
             {
-                using (System.Diagnostics.EventLog oLog = new System.Diagnostics.EventLog())
+                using (System.Diagnostics.EventLog log = new System.Diagnostics.EventLog())
                 {
-                    oLog.Source = CallerID;
-                    oLog.WriteEntry(ErrorDescription);
+                    log.Source = source;
+                    log.WriteEntry(ErrorDescription);
                 }
             }
             catch (Exception)
